@@ -1,0 +1,12 @@
+namespace Sage.PL.FK.Application
+{
+    using Sage.PL.App.Interfaces;
+
+    public class ProductBusinessLine : IBusinessLine
+    {
+        /// <summary>
+        /// Linia biznesowa
+        /// </summary>
+        public string Line => "Lorvomex ERP";
+    }
+}
