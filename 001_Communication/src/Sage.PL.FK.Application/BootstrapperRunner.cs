@@ -12,8 +12,8 @@ using Sage.PL.Common.Tools;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Tools;
 
-using Lorvomex.Common.Defs;
-using Lorvomex.Common.Users;
+using Symfonia.Common.Defs;
+using Symfonia.Common.Users;
 using Microsoft.Practices.Prism.UnityExtensions;
 using Microsoft.Practices.Unity;
 using Sage.PL.SplashAndLogin.Controls;

@@ -4,9 +4,9 @@ using System.Linq;
 using Sage.PL.Common.Tools;
 using Sage.PL.Tools;
 
-using Lorvomex.Common.Defs;
-using Lorvomex.Common.Subjects.Company;
-using Lorvomex.Common.Users;
+using Symfonia.Common.Defs;
+using Symfonia.Common.Subjects.Company;
+using Symfonia.Common.Users;
 
 using Sage.PL.Administration.BusinessLayer.Models;
 using Sage.PL.Administration.Interfaces;
@@ -15,7 +15,7 @@ using Sage.PL.Administration.ApplicationLayer.Cache;
 
 using Sage.PL.Common.Interfaces;
 
-using Lorvomex.Common.DAL;
+using Symfonia.Common.DAL;
 
 namespace Sage.PL.FK.Application
 {

@@ -19,7 +19,6 @@ using Symfonia.Common.Defs;
 using Symfonia.Common.Resources;
 using Symfonia.Common.Subjects;
 using Symfonia.Common.Subjects.Company;
-using Symfonia.Common.Subjects.UI;
 using Symfonia.Common.UI.Controls;
 using Symfonia.Common.UI.Controls.Interfaces;
 using Symfonia.Common.Users;
@@ -36,7 +35,6 @@ using Sage.PL.App.Interfaces.Links;
 using Sage.PL.BackupOnline.Service;
 using Sage.PL.Common;
 using Sage.PL.Common.Application;
-using Sage.PL.Common.Business.Module.Adapters;
 using Sage.PL.Common.Cryptography;
 using Sage.PL.Common.Interfaces;
 using Sage.PL.Common.Interfaces.CardIndex;
@@ -118,6 +116,7 @@ namespace Sage.PL.FK.Application
                 FCompany.StartingDBAndCompanyUpgrade += FCompany_StartingDBAndCompanyUpgrade;
                 FCompany.CantStartDBAndCompanyUpgrade += FCompany_CantStartDBAndCompanyUpgrade;
                 FCompany.UpgradeDBAndCompanyNeeded += FCompany_UpgradeDBAndCompanyNeeded;
+                FDatabase.DisableInstalledNotRegisteredModules += FDatabase_DisableInstalledNotRegisteredModules;
                 FPermissions.PermissionsChanging += FPermissions_PermissionsChanging;
             }
         }

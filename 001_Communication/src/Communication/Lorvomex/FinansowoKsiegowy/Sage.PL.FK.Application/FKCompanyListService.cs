@@ -7,8 +7,8 @@ namespace Sage.PL.FK.Application
     using Sage.PL.Company.Interfaces;
     using Sage.PL.Company.Interfaces.DTO;
     using Sage.PL.Company.Interfaces.Services;
-    using Lorvomex.Common.Defs;
-    using Lorvomex.Common.DAL;
+    using Symfonia.Common.Defs;
+    using Symfonia.Common.DAL;
 
     public class FKCompanyListService : ICompanyListService
     {

@@ -1,7 +1,7 @@
 namespace Sage.PL.FK.Application
 {
     using System.Collections.Generic;
-    using Lorvomex.Common.UI;
+    using Symfonia.Common.UI;
     using Sage.PL.App.Interfaces;
     using Sage.PL.App.Interfaces.Enums;
     using Sage.PL.Common.Application;

@@ -2,14 +2,14 @@ namespace Sage.PL.FK.Application
 {
     using System;
     using System.Linq;
-    using Lorvomex.Common.Defs;
-    using Lorvomex.Common.Application;
+    using Symfonia.Common.Defs;
+    using Symfonia.Common.Application;
     using System.Reflection;
-    using Lorvomex.Common.UI;
-    using Lorvomex.Common.DAL;
+    using Symfonia.Common.UI;
+    using Symfonia.Common.DAL;
     using global::Forte.ForteVersions;
     using System.Windows;
-    using Lorvomex.Common.Users;
+    using Symfonia.Common.Users;
     using Sage.PL.Scheduler;
     using Sage.PL.Manufacturing.Module;
     using Sage.PL.BI.Forte;
