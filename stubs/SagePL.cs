@@ -93,8 +93,6 @@ namespace Sage.PL.CMNLibs.Interfaces
 
     public abstract class CMNLibsRunParamsBase : ICMNLibsRunParams
     {
-        public List<AssemblyName> ModulesToLoad { get; } = new List<AssemblyName>();
-
         public abstract string ClientId { get; }
 
         public abstract string SessionId { get; }
@@ -107,7 +105,6 @@ namespace Sage.PL.CMNLibs.Interfaces
 
         protected void AddModulesToLoad(List<AssemblyName> modules)
         {
-            ModulesToLoad.AddRange(modules);
         }
     }
 }
@@ -226,10 +223,7 @@ namespace Sage.PL.Common.Application
     {
         public ModuleRightToCheck(Guid moduleGuid)
         {
-            ModuleGuid = moduleGuid;
         }
-
-        public Guid ModuleGuid { get; }
     }
 
     public class ApplicationFolders : IApplicationFolders

@@ -334,12 +334,9 @@ namespace Symfonia.Common.Application
         public CModuleToLoad(AssemblyName assemblyName, bool throwIfNotFound)
         {
             AssemblyName = assemblyName;
-            ThrowIfNotFound = throwIfNotFound;
         }
 
         public AssemblyName AssemblyName { get; }
-
-        public bool ThrowIfNotFound { get; }
     }
 
     public static class FModules
