@@ -28,6 +28,7 @@ namespace Tests
             var sage50c = Folder("sage50c");
             var erp = Folder("erp");
             Set(@"SOFTWARE\WOW6432Node\Sage\Sage50c\23.0\F50", "InstallDir", sage50c);
+            Set(@"SOFTWARE\WOW6432Node\Sage\Sage50c\22.0\ST50", "InstallDir", sage50c);
             Set(@"SOFTWARE\WOW6432Node\Sage\Symfonia ERP\22.0\ADM", "InstallDir", erp);
 
             var output = Run();

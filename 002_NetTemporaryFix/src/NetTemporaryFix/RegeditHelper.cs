@@ -62,7 +62,10 @@ namespace NetTemporaryFix
                     var path = GetPath(regeditPath + version.Key + @"\" + application);
                     if (!string.IsNullOrEmpty(path))
                     {
-                        paths.Add(path, version.Value);
+                        if (!paths.ContainsKey(path))
+                        {
+                            paths.Add(path, version.Value);
+                        }
                         break;
                     }
                 }
