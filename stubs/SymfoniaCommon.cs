@@ -433,6 +433,8 @@ namespace Symfonia.Common.Users
     public class PermissionChangeRow
     {
         public int OperId { get; set; }
+
+        public int UserId { get; set; }
     }
 
     public class CancelPermissionsChangingEventArgs : EventArgs

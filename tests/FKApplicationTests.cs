@@ -36,7 +36,7 @@ namespace Tests
         private static readonly Guid DIMModuleGuid = new Guid("9961CEBF-31E1-4BA0-B7BB-AE1E82DC387B");
         private static readonly Guid STFModuleGuid = Guid.NewGuid();
 
-        public class DbInfo : IConfiguredDatabaseInfo, IConfiguredDatabaseInfo2
+        public class PlainDbInfo : IConfiguredDatabaseInfo
         {
             public string FirmName { get; set; }
             public string ServerName { get; set; }
@@ -44,6 +44,10 @@ namespace Tests
             public Version SystemVersion { get; set; }
             public string[] SelectedModules { get; set; }
             public string ServerAndDatabaseName => ServerName + "." + DatabaseName;
+        }
+
+        public class DbInfo : PlainDbInfo, IConfiguredDatabaseInfo2
+        {
             public DatabaseStatus DataBaseStatus { get; set; }
             public string SageDatabaseType { get; set; }
         }
@@ -79,7 +83,7 @@ namespace Tests
             FEKOperations.Operations = new[] { new COperation { Id = new CIdentifier(Sage50cConstants.PermissionToModuleGuid, 42) }, new COperation { Id = new CIdentifier(Guid.NewGuid(), 7) } };
         }
 
-        private static T Configure<T>(T info, params string[] credentials) where T : DbInfo
+        private static T Configure<T>(T info, params string[] credentials) where T : PlainDbInfo
         {
             (FDALPlugin.ConfiguredDatabases = FDALPlugin.ConfiguredDatabases ?? new List<IConfiguredDatabaseInfo>()).Add(info);
             if (credentials.Length > 0)
@@ -109,15 +113,16 @@ namespace Tests
             Configure(new CompanyDbInfo { ServerName = "other", DatabaseName = "c", SageDatabaseType = "FK", DataBaseStatus = DatabaseStatus.Maintance });
             Configure(new DbInfo { ServerName = "other", DatabaseName = "d", SageDatabaseType = "FK", DataBaseStatus = DatabaseStatus.Available });
             Configure(new DbInfo { ServerName = "srv", DatabaseName = "erp", SageDatabaseType = "ERP" });
+            Configure(new PlainDbInfo { ServerName = "plain", DatabaseName = "e" });
 
             var companies = new FKCompanyListService().GetCompanyInfoCollection().Cast<FKCompany>().ToDictionary(c => c.DatabaseName);
 
-            Assert.Equal(new[] { "a", "b", "c", "d" }, companies.Keys);
+            Assert.Equal(new[] { "a", "b", "c", "d", "e" }, companies.Keys);
             var a = companies["a"];
             Assert.Equal(new object[] { "Firma A", "23.0.1.0", "sa", "user", Encrypted("sapwd"), Encrypted("pwd"), "5260001246", "Firma A sp. z o.o.", 3 },
                 new object[] { a.CompanyName, a.DatabaseVersion, a.DbAdminName, a.DbUserName, Plain(a.DbAdminPassword), Plain(a.DbUserPassword), a.CompanyNIP, a.CompanyFullName, a.ArchCompanyId });
             Assert.Equal(new object[] { "SRV.b", "Nieznana", null }, new object[] { companies["b"].CompanyName, companies["b"].DatabaseVersion, companies["b"].DbUserName });
-            Assert.Equal(new[] { FKStatus.Archived, FKStatus.Normal, FKStatus.Maintance, FKStatus.Unknown }, companies.Values.Select(c => c.Status).ToArray());
+            Assert.Equal(new[] { FKStatus.Archived, FKStatus.Normal, FKStatus.Maintance, FKStatus.Unknown }, companies.Values.Take(4).Select(c => c.Status).ToArray());
 
             FDALPlugin.ConfiguredDatabases = null;
             Assert.Empty(new FKCompanyListService().GetCompanyInfoCollection());
@@ -132,13 +137,14 @@ namespace Tests
             Configure(new DbInfo { ServerName = "srv", DatabaseName = "c", DataBaseStatus = DatabaseStatus.Available });
             Configure(new DbInfo { ServerName = "srv", DatabaseName = "d", DataBaseStatus = DatabaseStatus.Archived });
             Configure(new DbInfo { ServerName = "srv", DatabaseName = "erp", SageDatabaseType = "ERP" });
+            Configure(new PlainDbInfo { ServerName = "srv", DatabaseName = "e" });
             var service = new Sage50cCompanyInfoService();
 
             FCompany.CompanyListAutoRefresh = false;
             var companies = service.GetCompanyInfoCollection().Cast<Sage50cCompany>().ToList();
 
-            Assert.Equal(new[] { "srv.a", "srv.b", "srv.c", "srv.d" }, companies.Select(c => c.CompanyName));
-            Assert.Equal(new[] { Sage50cStatus.UnAvailable, Sage50cStatus.PermanentlyUnAvailable, Sage50cStatus.Available, Sage50cStatus.Checking }, companies.Select(c => c.Status).ToArray());
+            Assert.Equal(new[] { "srv.a", "srv.b", "srv.c", "srv.d", "srv.e" }, companies.Select(c => c.CompanyName));
+            Assert.Equal(new[] { Sage50cStatus.UnAvailable, Sage50cStatus.PermanentlyUnAvailable, Sage50cStatus.Available, Sage50cStatus.Checking }, companies.Take(4).Select(c => c.Status).ToArray());
             Assert.Equal(Encrypted("pwd"), Plain(companies[0].DbUserPassword));
 
             FCompany.CompanyListAutoRefresh = true;
@@ -191,6 +197,10 @@ namespace Tests
             Assert.False(controller.CanRunUpdates());
             controller.FireRetryRunUpdates();
             Assert.True(retried);
+
+            var unobserved = new FKUpdateController();
+            unobserved.FireRetryRunUpdates();
+            Assert.True(unobserved.CanRunUpdates());
         }
 
         [Fact]
@@ -266,18 +276,19 @@ namespace Tests
         public void UserCantDeleteOwnRightToSage50cModule()
         {
             new Sage50cBootstrapper();
-            var ownRight = new CancelPermissionsChangingEventArgs(DataChangeType.Deleting, new[] { new PermissionChangeRow { OperId = 42 } });
-            var otherRight = new CancelPermissionsChangingEventArgs(DataChangeType.Deleting, new[] { new PermissionChangeRow { OperId = 7 } });
-            var update = new CancelPermissionsChangingEventArgs(DataChangeType.Updating, new[] { new PermissionChangeRow { OperId = 42 } });
+            var ownRight = new CancelPermissionsChangingEventArgs(DataChangeType.Deleting, new[] { new PermissionChangeRow { OperId = 42, UserId = 1 } });
+            var otherRight = new CancelPermissionsChangingEventArgs(DataChangeType.Deleting, new[] { new PermissionChangeRow { OperId = 7, UserId = 1 } });
+            var otherUsersRight = new CancelPermissionsChangingEventArgs(DataChangeType.Deleting, new[] { new PermissionChangeRow { OperId = 42, UserId = 2 } });
+            var update = new CancelPermissionsChangingEventArgs(DataChangeType.Updating, new[] { new PermissionChangeRow { OperId = 42, UserId = 1 } });
 
-            foreach (var change in new[] { ownRight, otherRight, update })
+            foreach (var change in new[] { ownRight, otherRight, otherUsersRight, update })
             {
                 FPermissions.RaisePermissionsChanging(change);
             }
 
             var cancelled = ownRight.Cancelled.Single();
             Assert.Equal(new object[] { FEKOperations.Operations[0].Id, Resources.ProhibitedOwnPermissionDelete }, new object[] { cancelled.Item1, cancelled.Item2 });
-            Assert.Empty(otherRight.Cancelled.Concat(update.Cancelled));
+            Assert.Empty(otherRight.Cancelled.Concat(otherUsersRight.Cancelled).Concat(update.Cancelled));
         }
 
         [Fact]

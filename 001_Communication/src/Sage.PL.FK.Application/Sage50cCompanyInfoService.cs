@@ -104,7 +104,7 @@ namespace Sage.PL.FK.Application
                     {
                         var dbType = FDatabase.GetExpectedDatabaseType();
 
-                        var confGrouped = confDbInfo.Where(c => { var confDbInfo2 = c as IConfiguredDatabaseInfo2; if (confDbInfo2.SageDatabaseType == null) return true; return confDbInfo2.SageDatabaseType?.Equals(dbType) == true; }).GroupBy(c => c.ServerName, StringComparer.InvariantCultureIgnoreCase);
+                        var confGrouped = confDbInfo.Where(c => { var confDbInfo2 = c as IConfiguredDatabaseInfo2; if (confDbInfo2?.SageDatabaseType == null) return true; return confDbInfo2.SageDatabaseType?.Equals(dbType) == true; }).GroupBy(c => c.ServerName, StringComparer.InvariantCultureIgnoreCase);
 
                         if (confGrouped != null)
                         {

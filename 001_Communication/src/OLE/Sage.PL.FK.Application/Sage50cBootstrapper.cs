@@ -489,7 +489,7 @@ namespace Sage.PL.FK.Application
                 result.AddAndVerify(FLoginService.GetCurrentUserIdWithoutLogon(out var currentUserId));
                 result.AddAndVerify(FEKOperations.GetOperation(new CIdentifier(Sage50cConstants.PermissionToModuleGuid), out var oper));
 
-                if (e.ChangesTable.FirstOrDefault(r => r.OperId.Equals(oper.Id.IntId)) != null)
+                if (e.ChangesTable.FirstOrDefault(r => r.OperId.Equals(oper.Id.IntId) && r.UserId.Equals(currentUserId.IntId)) != null)
                 {
                     e.CancelChange(oper.Id, Resources.ProhibitedOwnPermissionDelete);
                 }

@@ -83,7 +83,7 @@ namespace Sage.PL.FK.Application
 
                 var dbType = FDatabase.GetExpectedDatabaseType();
 
-                var validInfos = infosCollection.Where(c => (c as IConfiguredDatabaseInfo2).SageDatabaseType != null ? (c as IConfiguredDatabaseInfo2).SageDatabaseType?.Equals(dbType) ?? false : true);
+                var validInfos = infosCollection.Where(c => (c as IConfiguredDatabaseInfo2)?.SageDatabaseType != null ? (c as IConfiguredDatabaseInfo2).SageDatabaseType?.Equals(dbType) ?? false : true);
 
                 var validInfoGroups = validInfos.GroupBy(c => c.ServerName, StringComparer.InvariantCultureIgnoreCase);
 

@@ -20,7 +20,7 @@ namespace Sage.PL.FK.Application
         public void FireRetryRunUpdates()
         {
             SetState(1);
-            RetryRunUpdates(this, EventArgs.Empty);
+            RetryRunUpdates?.Invoke(this, EventArgs.Empty);
         }
 
         public void SetState(int value)
