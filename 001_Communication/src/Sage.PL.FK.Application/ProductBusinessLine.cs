@@ -7,6 +7,6 @@ namespace Sage.PL.FK.Application
         /// <summary>
         /// Linia biznesowa
         /// </summary>
-        public string Line => "Lorvomex ERP";
+        public string Line => "Symfonia ERP";
     }
 }
