@@ -76,11 +76,11 @@ namespace Sage.PL.FK.Application
                 }
                 else
                 {
-                    var configuredDatabaseCompanyInfo2 = configuredDatabaseInfo as IConfiguredDatabaseInfo2;
+                    var configuredDatabaseInfo2 = configuredDatabaseInfo as IConfiguredDatabaseInfo2;
 
-                    if (configuredDatabaseCompanyInfo2 != null)
+                    if (configuredDatabaseInfo2 != null)
                     {
-                            ci.Status = configuredDatabaseCompanyInfo2.DataBaseStatus.Equals(DatabaseStatus.Available) ? CompanyStatus.Available : (configuredDatabaseCompanyInfo2.DataBaseStatus.Equals(DatabaseStatus.UnAvailable) ? CompanyStatus.UnAvailable : (configuredDatabaseCompanyInfo2.DataBaseStatus.Equals(DatabaseStatus.PermanentlyUnAvailable) ? CompanyStatus.PermanentlyUnAvailable : CompanyStatus.Checking));
+                            ci.Status = configuredDatabaseInfo2.DataBaseStatus.Equals(DatabaseStatus.Available) ? CompanyStatus.Available : (configuredDatabaseInfo2.DataBaseStatus.Equals(DatabaseStatus.UnAvailable) ? CompanyStatus.UnAvailable : (configuredDatabaseInfo2.DataBaseStatus.Equals(DatabaseStatus.PermanentlyUnAvailable) ? CompanyStatus.PermanentlyUnAvailable : CompanyStatus.Checking));
                     }
                 }
 
