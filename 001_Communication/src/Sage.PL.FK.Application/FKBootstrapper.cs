@@ -176,11 +176,11 @@ namespace Sage.PL.FK.Application
             Container.RegisterType<Sage.PL.JPK_SF.Interfaces.Repositories.ICompanyDataFormulaRepository, JpkSFCompanyDataRepository>("Company");
 
 
-            var feCtrl = new FKUpdateController();
+            var fkUpdateController = new FKUpdateController();
             //update
-            Container.RegisterInstance<FKUpdateController>(feCtrl);
+            Container.RegisterInstance<FKUpdateController>(fkUpdateController);
 
-            Container.RegisterInstance<IApplicationUpdateController>(feCtrl);
+            Container.RegisterInstance<IApplicationUpdateController>(fkUpdateController);
             TelemetryServiceSetuper.Setup(Container);
         }
 

@@ -232,9 +232,9 @@ namespace Sage.PL.FK.Application
             Container.RegisterType<Sage.PL.JPK_SF.Interfaces.Repositories.ICompanyDataRepository, JpkSFCompanyDataRepository>(new ContainerControlledLifetimeManager());
             Container.RegisterType<Sage.PL.JPK_SF.Interfaces.Repositories.ICompanyDataFormulaRepository, JpkSFCompanyDataRepository>("Company");
 
-            var fKupdateController = new FKUpdateController();
-            Container.RegisterInstance(fKupdateController);
-            Container.RegisterInstance<IApplicationUpdateController>(fKupdateController);
+            var fkUpdateController = new FKUpdateController();
+            Container.RegisterInstance(fkUpdateController);
+            Container.RegisterInstance<IApplicationUpdateController>(fkUpdateController);
             TelemetryServiceSetuper.Setup(Container);
         }
 
