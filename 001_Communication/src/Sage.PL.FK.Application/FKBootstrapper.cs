@@ -98,7 +98,7 @@ namespace Sage.PL.FK.Application
             {
                 base.ConfigureContainer();
 
-                Container.RegisterInstance<IModuleRightToCheck>(new ModuleRightToCheck(new Guid("73707092-0039-4e3f-8885-83C81D02812C")));
+                Container.RegisterInstance<IModuleRightToCheck>(new ModuleRightToCheck(FKConstants.PermissionToModuleGuid));
 
                 Container.RegisterType<IApplicationInfo, FKApplicationInfo>(new ContainerControlledLifetimeManager());
                 Container.RegisterType<IProductLineInfo, FKApplicationInfo>(new ContainerControlledLifetimeManager());

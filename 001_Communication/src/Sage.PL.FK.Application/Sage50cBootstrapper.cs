@@ -141,7 +141,7 @@ namespace Sage.PL.FK.Application
 
                 #region Backoffice Module
 
-                Container.RegisterInstance<IModuleRightToCheck>(new ModuleRightToCheck(new Guid("73707092-0039-4e3f-8885-83C81D02812C")));
+                Container.RegisterInstance<IModuleRightToCheck>(new ModuleRightToCheck(Sage50cConstants.PermissionToModuleGuid));
 
                 #endregion
 
